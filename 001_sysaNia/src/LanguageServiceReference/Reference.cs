@@ -81,39 +81,4 @@ namespace LanguageServiceReference {
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IAuthenticateService/Ping", ReplyAction="http://tempuri.org/IAuthenticateService/PingResponse")]
         System.Threading.Tasks.Task<bool> PingAsync(System.Guid userId, string securityTicket);
     }
-    
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.Tools.ServiceModel.Svcutil", "2.1.0")]
-    [System.ServiceModel.ServiceContractAttribute(ConfigurationName="LanguageServiceReference.IEditorService")]
-    public interface IEditorService {
-        
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IEditorService/AddProcess", ReplyAction="http://tempuri.org/IEditorService/AddProcessResponse")]
-        bool AddProcess(System.Guid adminId, string securityTicket, System.Guid processGroup, System.Guid processId, string value, string extended);
-        
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IEditorService/AddProcess", ReplyAction="http://tempuri.org/IEditorService/AddProcessResponse")]
-        System.Threading.Tasks.Task<bool> AddProcessAsync(System.Guid adminId, string securityTicket, System.Guid processGroup, System.Guid processId, string value, string extended);
-        
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IEditorService/EditProcessGroup", ReplyAction="http://tempuri.org/IEditorService/EditProcessGroupResponse")]
-        bool EditProcessGroup(System.Guid adminId, string securityTicket, System.Guid processGroup, System.Guid processId);
-        
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IEditorService/EditProcessGroup", ReplyAction="http://tempuri.org/IEditorService/EditProcessGroupResponse")]
-        System.Threading.Tasks.Task<bool> EditProcessGroupAsync(System.Guid adminId, string securityTicket, System.Guid processGroup, System.Guid processId);
-        
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IEditorService/RemoveProcess", ReplyAction="http://tempuri.org/IEditorService/RemoveProcessResponse")]
-        bool RemoveProcess(System.Guid adminId, string securityTicket, System.Guid processId);
-        
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IEditorService/RemoveProcess", ReplyAction="http://tempuri.org/IEditorService/RemoveProcessResponse")]
-        System.Threading.Tasks.Task<bool> RemoveProcessAsync(System.Guid adminId, string securityTicket, System.Guid processId);
-        
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IEditorService/AddSoftwareLang", ReplyAction="http://tempuri.org/IEditorService/AddSoftwareLangResponse")]
-        bool AddSoftwareLang(System.Guid langId, string softwareName);
-        
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IEditorService/AddSoftwareLang", ReplyAction="http://tempuri.org/IEditorService/AddSoftwareLangResponse")]
-        System.Threading.Tasks.Task<bool> AddSoftwareLangAsync(System.Guid langId, string softwareName);
-        
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IEditorService/RemoveSoftwareLang", ReplyAction="http://tempuri.org/IEditorService/RemoveSoftwareLangResponse")]
-        bool RemoveSoftwareLang(System.Guid langId, string softwareName);
-        
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IEditorService/RemoveSoftwareLang", ReplyAction="http://tempuri.org/IEditorService/RemoveSoftwareLangResponse")]
-        System.Threading.Tasks.Task<bool> RemoveSoftwareLangAsync(System.Guid langId, string softwareName);
-    }
 }

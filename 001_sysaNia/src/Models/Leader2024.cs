@@ -60,7 +60,7 @@ public partial class Leader2024 : ObservableObject
         var dateTo = new DateTime(2025, 1, 1);
         var pl = true;
 
-        var orders = (from x in Order.GetList(pp: pl)
+        var orders = (from x in Order.GetList(loadProductList: pl)
                       where x.Paid >= dateFrom && x.Paid <= dateTo
                       select x).ToList();
 

@@ -1,6 +1,4 @@
 using sysaNia.Models;
-using iText.IO.Font.Constants;
-using iText.IO.Font.Otf;
 using iText.IO.Image;
 using iText.Kernel.Colors;
 using iText.Kernel.Events;

@@ -5,9 +5,7 @@ using iText.Layout;
 using iText.Layout.Borders;
 using iText.Layout.Element;
 using iText.Layout.Properties;
-using iText.Signatures;
 using iText.Kernel.Colors;
-using LengthUnit = iText.Layout.Properties.UnitValue;
 
 
 namespace sysaNia.Utils.Helper;

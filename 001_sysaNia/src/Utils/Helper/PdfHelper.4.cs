@@ -1,16 +1,13 @@
 using sysaNia.Models;
 using iText.Kernel.Events;
-using iText.IO.Font.Constants;
 using iText.Kernel.Colors;
 using iText.Kernel.Font;
 using iText.Kernel.Pdf;
 using iText.Kernel.Pdf.Canvas;
-using iText.Kernel.Pdf.Xobject;
 using iText.Layout;
 using iText.Layout.Borders;
 using iText.Layout.Element;
 using iText.Layout.Properties;
-using iText.Signatures;
 
 namespace sysaNia.Utils.Helper;
 

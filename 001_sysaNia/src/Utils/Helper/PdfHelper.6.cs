@@ -3,9 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 
-using iText.Commons.Utils;
 
-using iText.IO.Font;
 using iText.IO.Image;
 
 using iText.Kernel.Font;

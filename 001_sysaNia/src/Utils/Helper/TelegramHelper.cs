@@ -15,7 +15,7 @@ namespace sysaNia.Utils.Helper
 
             int? offset = TelegramUpdate.GetLast()?.Id + 1;
 
-            IEnumerable<Telegram.Bot.Types.Update> updates = await botClient.GetUpdatesAsync(offset);
+            IEnumerable<Telegram.Bot.Types.Update> updates = await botClient.GetUpdates(offset);
 
             foreach (Telegram.Bot.Types.Update update in updates)
             {
@@ -45,15 +45,15 @@ namespace sysaNia.Utils.Helper
 
         private static void AddSubscriber(TelegramUpdate createdUpdate)
         {
-            _ = TelegramSubscriber.Add(createdUpdate);
+            TelegramSubscriber.Add(createdUpdate);
             TelegramBotClient botClient = new(BotId);
-            botClient.SendTextMessageAsync(new Telegram.Bot.Types.ChatId(createdUpdate.ChatId), "Подписка активна").Wait();
+            botClient.SendMessage(new Telegram.Bot.Types.ChatId(createdUpdate.ChatId), "Подписка активна").Wait();
         }
         private static void RemoveSubscriber(TelegramUpdate createdUpdate)
         {
             TelegramSubscriber.Remove(createdUpdate);
             TelegramBotClient botClient = new(BotId);
-            botClient.SendTextMessageAsync(new Telegram.Bot.Types.ChatId(createdUpdate.ChatId), "Подписка приостановлена").Wait();
+            botClient.SendMessage(new Telegram.Bot.Types.ChatId(createdUpdate.ChatId), "Подписка приостановлена").Wait();
         }
 
         private static void BroadcastMessage(string message)
@@ -65,7 +65,7 @@ namespace sysaNia.Utils.Helper
 
             foreach (TelegramSubscriber subItem in subscribers)
             {
-                botClient.SendTextMessageAsync(new Telegram.Bot.Types.ChatId(subItem.ChatId), message).Wait();
+                botClient.SendMessage(new Telegram.Bot.Types.ChatId(subItem.ChatId), message).Wait();
             }
         }
 
