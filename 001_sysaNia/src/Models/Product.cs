@@ -143,7 +143,7 @@ public partial class Product : CommunityToolkit.Mvvm.ComponentModel.ObservableOb
             {
                 decimal newpricercost = newPrice * curr.Value;
                 var priceTable = ProductPriceTable.GetTable(productId, curr.Id);
-                if (priceTable == null)
+                if (priceTable == null || priceTable.CurrencyId != curr.Id)
                 {
                     priceTable = new()
                     {

@@ -188,7 +188,7 @@ namespace sysaNia.Models {
                 foreach (var x in curs) {
                     var cost = newPrice * x.Value;
                     var tbl = ProductPriceTable.GetTable(productId, x.Id);
-                    if (tbl == null)
+                    if (tbl == null || tbl.CurrencyId != x.Id)
                         tbl = new ProductPriceTable {
                             ProductId = productId,
                             CurrencyId = x.Id
