@@ -323,25 +323,27 @@ public static class Translate
         conSettings.TrustServerCertificate = false;
 
         // Pripojeni
-        using (SqlConnection conn = new SqlConnection(conSettings.ConnectionString))
+        using (System.Data.Common.DbConnection conn = Db.Provider.CreateConnection())
         {
-            // Uses its own connection built from the settings above rather than Db. The using
-            // block closes it on every exit, including the early return.
+            // Uses its own connection to the language database, from the SYSANIA_LANG_DB setting
+            // or else the settings above, made by Db.Provider. The using block closes it on every
+            // exit, including the early return.
+            conn.ConnectionString = Environment.GetEnvironmentVariable("SYSANIA_LANG_DB") ?? conSettings.ConnectionString;
             conn.Open();
             var scom = conn.CreateCommand();
 
             // Parametry
-            scom.Parameters.AddWithValue("@pId", csProj);
+            Db.SetParam(scom, "@pId", csProj);
             // A single record id is bound here, so both rows inserted below carry the same
             // record_id.
-            scom.Parameters.AddWithValue("@rId", recordId);
-            scom.Parameters.AddWithValue("@lUn", csLang);           
-            scom.Parameters.AddWithValue("@lRu", ruLang);
+            Db.SetParam(scom, "@rId", recordId);
+            Db.SetParam(scom, "@lUn", csLang);           
+            Db.SetParam(scom, "@lRu", ruLang);
             // dir goes into record_directory of both rows.
-            scom.Parameters.AddWithValue("@dir", dir); 
-            scom.Parameters.AddWithValue("@key", key);
-            scom.Parameters.AddWithValue("@val", val); 
-            scom.Parameters.AddWithValue("@ext", ext);
+            Db.SetParam(scom, "@dir", dir); 
+            Db.SetParam(scom, "@key", key);
+            Db.SetParam(scom, "@val", val); 
+            Db.SetParam(scom, "@ext", ext);
 
             // Existuje?
             scom.CommandText = "SELECT COUNT(*) FROM [language_data] WHERE [project_id]=@pId AND [string_key]=@key";
