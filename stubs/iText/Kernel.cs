@@ -1,12 +1,15 @@
 /*
  * Stand-in for the kernel of iText 7 (not served by any registry here): the members that
- * PdfHelper calls, no more. A PdfDocument keeps its pages and event handlers; the layout classes
- * in Layout.cs fill it and write the file when the document closes.
+ * PdfHelper calls, no more. It hands the writing of the PDF on to PDFsharp 6.2.4 (MIT): a
+ * PdfDocument holds a PDFsharp document, its pages and the event handlers; fonts are the TTF
+ * files' own bytes, embedded by PDFsharp with Unicode encoding; images are PNG bytes.
  */
 namespace iText.Kernel.Pdf
 {
+    using iText.IO.Image;
     using iText.Kernel.Events;
     using iText.Kernel.Geom;
+    using PdfSharp.Drawing;
 
     public class PdfWriter
     {
@@ -20,29 +23,50 @@ namespace iText.Kernel.Pdf
 
     public class PdfPage
     {
-        internal PdfPage(PdfDocument document)
+        internal const float Width = 595, Height = 842; // A4, as iText's default
+
+        XGraphics m_Graphics;
+
+        internal PdfPage(PdfDocument document, PdfSharp.Pdf.PdfPage target)
         {
             Document = document;
+            Target = target;
         }
 
         internal PdfDocument Document { get; }
+        internal PdfSharp.Pdf.PdfPage Target { get; }
 
-        /// <summary>What the handlers and the document placed on this page, in order.</summary>
-        internal List<iText.Layout.Placed> Content { get; } = new();
+        /// <summary>Where the handlers and the document draw on this page, from the top left, in points.</summary>
+        internal XGraphics Graphics => m_Graphics ??= XGraphics.FromPdfPage(Target);
 
-        public Rectangle GetPageSize() => new Rectangle(0, 0, 595, 842);
+        internal void Finish()
+        {
+            m_Graphics?.Dispose();
+            m_Graphics = null;
+        }
+
+        public Rectangle GetPageSize() => new Rectangle(0, 0, Width, Height);
     }
 
     public class PdfDocument
     {
-        internal PdfWriter Writer { get; }
-        internal List<PdfPage> Pages { get; } = new();
+        readonly PdfSharp.Pdf.PdfDocument m_Target = new();
         readonly List<(string Type, IEventHandler Handler)> m_Handlers = new();
+        readonly Dictionary<ImageData, XImage> m_Images = new();
+        iText.Layout.Flow m_Flow;
 
         public PdfDocument(PdfWriter writer)
         {
             Writer = writer;
         }
+
+        internal PdfWriter Writer { get; }
+        internal List<PdfPage> Pages { get; } = new();
+
+        /// <summary>The Document laid onto this PDF, if any (its font is the fallback of handlers' canvases).</summary>
+        internal iText.Layout.Document Owner { get; set; }
+
+        internal iText.Layout.Flow Flow => m_Flow ??= new iText.Layout.Flow(this);
 
         public void AddEventHandler(string type, IEventHandler handler)
         {
@@ -57,9 +81,27 @@ namespace iText.Kernel.Pdf
 
         internal PdfPage AddNewPage()
         {
-            var page = new PdfPage(this);
+            var target = m_Target.AddPage();
+            target.Width = XUnit.FromPoint(PdfPage.Width);
+            target.Height = XUnit.FromPoint(PdfPage.Height);
+            var page = new PdfPage(this, target);
             Pages.Add(page);
             return page;
+        }
+
+        internal XImage Image(ImageData data)
+        {
+            if (!m_Images.TryGetValue(data, out var image))
+                m_Images[data] = image = XImage.FromStream(new MemoryStream(data.Data));
+            return image;
+        }
+
+        /// <summary>Writes the PDF into the writer's stream and leaves the stream open.</summary>
+        internal void Save()
+        {
+            foreach (var page in Pages)
+                page.Finish();
+            m_Target.Save(Writer.Stream, false);
         }
 
         public int GetPageNumber(PdfPage page) => Pages.IndexOf(page) + 1;
@@ -145,8 +187,14 @@ namespace iText.Kernel.Geom
 
 namespace iText.Kernel.Font
 {
+    using PdfSharp.Drawing;
+    using PdfSharp.Pdf;
+
     public class PdfFont
     {
+        readonly Dictionary<double, XFont> m_Sizes = new();
+        XGlyphTypeface m_Typeface;
+
         internal PdfFont(string path, byte[] data)
         {
             Path = path;
@@ -155,6 +203,20 @@ namespace iText.Kernel.Font
 
         internal string Path { get; }
         internal byte[] Data { get; }
+
+        /// <summary>This font file at a size, embedded with Unicode encoding (so the text can be read back).</summary>
+        internal XFont Get(double size)
+        {
+            lock (m_Sizes)
+            {
+                if (!m_Sizes.TryGetValue(size, out var font))
+                {
+                    m_Typeface ??= new XGlyphTypeface(XFontSource.GetOrCreateFrom(Data));
+                    m_Sizes[size] = font = new XFont(m_Typeface, size, new XPdfFontOptions(PdfFontEncoding.Unicode), null);
+                }
+                return font;
+            }
+        }
     }
 
     public static class PdfFontFactory

@@ -1,11 +1,13 @@
 /*
  * Stand-in for the layout part of iText 7 (not served by any registry here): the elements,
  * borders and properties that PdfHelper calls, no more. Every element keeps what it is given
- * (its text, children and properties); the Document lays the content onto pages, calling the
- * page-start and page-end handlers of each page, when it closes.
+ * (its text, children and properties). The Document lays each element out when it is added
+ * (Flow.cs), starting new pages as needed and calling the page-start and page-end handlers of
+ * each page; the drawing and the writing of the PDF are handed on to PDFsharp 6.2.4 (MIT).
  */
 namespace iText.Layout
 {
+    using iText.Kernel.Events;
     using iText.Kernel.Colors;
     using iText.Kernel.Font;
     using iText.Kernel.Geom;
@@ -14,13 +16,19 @@ namespace iText.Layout
     using iText.Layout.Borders;
     using iText.Layout.Element;
     using iText.Layout.Properties;
+    using PdfSharp.Drawing;
 
-    /// <summary>An element put on a page: in the flow, or at a point (x, y from the bottom left).</summary>
-    internal record Placed(IElement Element, float? X = null, float? Y = null);
+    /// <summary>What every element keeps: its properties by name.</summary>
+    internal interface IPropertyBag
+    {
+        Dictionary<string, object> Properties { get; }
+    }
 
-    public abstract class ElementPropertyContainer<T> where T : ElementPropertyContainer<T>
+    public abstract class ElementPropertyContainer<T> : IPropertyBag where T : ElementPropertyContainer<T>
     {
         internal Dictionary<string, object> Properties { get; } = new();
+
+        Dictionary<string, object> IPropertyBag.Properties => Properties;
 
         internal TValue Get<TValue>(string name) => Properties.TryGetValue(name, out var v) ? (TValue)v : default;
 
@@ -69,54 +77,135 @@ namespace iText.Layout
     public class Document : ElementPropertyContainer<Document>
     {
         readonly PdfDocument m_Pdf;
-        readonly List<Placed> m_Content = new();
-        readonly List<(Placed Item, int PageNumber)> m_Aligned = new();
+        readonly List<(Paragraph P, float X, float Y, int Page, TextAlignment Align, VerticalAlignment VAlign, float Angle)> m_Waiting = new();
+        PdfPage m_Page;
+        double m_Y;
+        bool m_Empty, m_Closed;
 
         public Document(PdfDocument pdfDoc)
         {
             m_Pdf = pdfDoc;
+            m_Pdf.Owner = this;
         }
 
-        public Document Add(IBlockElement element)
+        double Margin(string side) => Get<float?>("Margin" + side) ?? 36;
+
+        public Document Add(IBlockElement element) => Place(element);
+
+        public Document Add(Image image) => Place(image);
+
+        /// <summary>Lays the element out now, piece by piece (lines, rows, images), on as many pages as it needs.</summary>
+        Document Place(IElement element)
         {
-            m_Content.Add(new Placed(element));
+            if (m_Page == null)
+                NewPage();
+            double bottom = PdfPage.Height - Margin("Bottom");
+            var pieces = m_Pdf.Flow.Block(element, PdfPage.Width - Margin("Left") - Margin("Right"), new Style().With(this));
+            double total = pieces.Sum(x => x.Height);
+            if (element is IPropertyBag bag && bag.Properties.TryGetValue("KeepTogether", out var keep) && (bool)keep
+                && !m_Empty && m_Y + total > bottom && total <= bottom - Margin("Top"))
+                NextPage();
+            foreach (var piece in pieces)
+            {
+                if (!m_Empty && m_Y + piece.Height > bottom)
+                {
+                    NextPage();
+                    if (piece.Paint == null)
+                        continue;
+                }
+                if (piece.Paint != null)
+                {
+                    piece.Paint(m_Page.Graphics, Margin("Left"), m_Y);
+                    m_Empty = false;
+                }
+                m_Y += piece.Height;
+            }
             return this;
         }
 
-        public Document Add(Image image)
+        void NewPage()
         {
-            m_Content.Add(new Placed(image));
-            return this;
+            m_Page = m_Pdf.AddNewPage();
+            m_Y = Margin("Top");
+            m_Empty = true;
+            m_Pdf.Fire(PdfDocumentEvent.START_PAGE, m_Page);
+            foreach (var item in m_Waiting.Where(x => x.Page >= 1 && x.Page <= m_Pdf.GetNumberOfPages()).ToList())
+            {
+                m_Waiting.Remove(item);
+                Draw(item);
+            }
+        }
+
+        void NextPage()
+        {
+            m_Pdf.Fire(PdfDocumentEvent.END_PAGE, m_Page);
+            NewPage();
         }
 
         public Document ShowTextAligned(Paragraph p, float x, float y, int pageNumber, TextAlignment textAlign, VerticalAlignment vertAlign, float radAngle)
         {
-            m_Aligned.Add((new Placed(p, x, y), pageNumber));
+            var item = (p, x, y, pageNumber, textAlign, vertAlign, radAngle);
+            if (pageNumber >= 1 && pageNumber <= m_Pdf.GetNumberOfPages())
+                Draw(item);
+            else
+                m_Waiting.Add(item);
             return this;
         }
 
+        /// <summary>The paragraph at (X, Y) from the bottom left of its page, turned by Angle radians counterclockwise.</summary>
+        void Draw((Paragraph P, float X, float Y, int Page, TextAlignment Align, VerticalAlignment VAlign, float Angle) item)
+        {
+            var style = new Style().With(this);
+            double width = Math.Min(item.P.Get<float?>("MaxWidth") ?? float.MaxValue, m_Pdf.Flow.NaturalWidth(item.P, style) + 1);
+            var body = Flow.Stack(m_Pdf.Flow.Block(item.P, width, style));
+            double dx = item.Align switch { TextAlignment.CENTER => -width / 2, TextAlignment.RIGHT => -width, _ => 0 };
+            double dy = item.VAlign switch { VerticalAlignment.MIDDLE => -body.Height / 2, VerticalAlignment.BOTTOM => -body.Height, _ => 0 };
+            var g = m_Pdf.Pages[item.Page - 1].Graphics;
+            var state = g.Save();
+            var at = new XPoint(item.X, PdfPage.Height - item.Y);
+            g.RotateAtTransform(-item.Angle * 180 / Math.PI, at);
+            body.Paint(g, at.X + dx, at.Y + dy);
+            g.Restore(state);
+        }
+
+        /// <summary>Ends the last page (its page-end handlers run) and writes the PDF into the writer's stream.</summary>
         public void Close()
         {
-            PdfPage page = m_Pdf.AddNewPage();
-            m_Pdf.Fire(iText.Kernel.Events.PdfDocumentEvent.START_PAGE, page);
-            page.Content.AddRange(m_Content);
-            page.Content.AddRange(m_Aligned.Select(x => x.Item));
-            m_Pdf.Fire(iText.Kernel.Events.PdfDocumentEvent.END_PAGE, page);
+            if (m_Closed)
+                return;
+            m_Closed = true;
+            if (m_Page == null)
+                NewPage();
+            m_Pdf.Fire(PdfDocumentEvent.END_PAGE, m_Page);
+            m_Waiting.Clear(); // for pages that never came
+            m_Pdf.Save();
         }
     }
 
     public class Canvas
     {
         readonly PdfCanvas m_Canvas;
+        readonly Rectangle m_Area;
+        double m_Y;
 
         public Canvas(PdfCanvas pdfCanvas, Rectangle rootArea)
         {
             m_Canvas = pdfCanvas;
+            m_Area = rootArea;
+            m_Y = PdfPage.Height - rootArea.Y - rootArea.Height;
         }
 
+        /// <summary>Draws the element now, below what this canvas drew before, from the top of its area.</summary>
         public Canvas Add(IBlockElement element)
         {
-            m_Canvas.Page.Content.Add(new Placed(element));
+            var page = m_Canvas.Page;
+            // iText would fall back to Helvetica; the document's font keeps Cyrillic text readable.
+            var style = new Style { Font = page.Document.Owner?.Get<PdfFont>("Font") };
+            foreach (var piece in page.Document.Flow.Block(element, m_Area.Width, style))
+            {
+                piece.Paint?.Invoke(page.Graphics, m_Area.X, m_Y);
+                m_Y += piece.Height;
+            }
             return this;
         }
 
@@ -229,7 +318,11 @@ namespace iText.Layout.Element
         public Table(float[] pointColumnWidths)
         {
             m_Columns = Math.Max(pointColumnWidths.Length, 1);
+            PointWidths = pointColumnWidths;
         }
+
+        /// <summary>The widths given (a 0 leaves the column to its cells' SetWidth or to an equal share).</summary>
+        internal float[] PointWidths { get; }
 
         /// <summary>The cells row by row.</summary>
         internal List<List<Cell>> Rows { get; } = new();

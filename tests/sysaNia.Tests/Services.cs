@@ -43,6 +43,19 @@ public static class Services
         AddLangRow(cz, "Layout_Bonus_Refund", "Vratka", "");
         AddLangRow(cz, "Layout_Bonus_Gift", "Dárek", "");
         AddLangRow(Translate.RuLangId, "product_1", "Витамин C", "");
+        AddLangRow(cz, "PDF_Reg_Title", "Registrační formulář", "Síť poradců");
+        AddLangRow(cz, "PDF_Reg_Sign", "Podpis", "");
+        AddLangRow(cz, "PDF_Reg_LeaderSubmit_Text", "Registraci potvrdil", "");
+        AddLangRow(cz, "PDF_Reg_DateTime", "Dne", "");
+        AddLangRow(cz, "PDF_Reg_IP", "z IP", "");
+        AddLangRow(cz, "PDF_Proform_Title", "Zálohová faktura", "");
+        AddLangRow(cz, "PDF_Proform_Transport", "Doprava", "");
+        AddLangRow(cz, "PDF_Proform_COD", "Dobírka", "");
+        AddLangRow(cz, "PDF_Proform_TotalToPay", "Celkem k úhradě", "");
+        AddLangRow(cz, "PDF_Invoice_Title", "Faktura", "");
+        AddLangRow(cz, "PDF_Invoice_Transport", "Doprava", "");
+        AddLangRow(cz, "PDF_Invoice_TotalToPay", "Celkem k úhradě", "");
+        AddLangRow(cz, "PDF_Bill_Title", "Dodací list", "");
 
         s_Server = new StandInServer(Url, Path.Combine(AppContext.BaseDirectory, "data"));
         s_Server.Start();
