@@ -19,6 +19,8 @@ namespace ServicesStandIn
             Console.WriteLine($"Services stand-in on {url}; point the program at it with:");
             Console.WriteLine($"  export SYSANIA_LANG_DB=\"{LanguageService.ConnectionString}\"");
             Console.WriteLine($"  export SYSANIA_LANG_SERVICE={url}language");
+            Console.WriteLine($"  export SYSANIA_VIES_SERVICE={url}vies");
+            Console.WriteLine($"  export SYSANIA_TELEGRAM_TOKEN=123456:TEST-token SYSANIA_TELEGRAM_API={url}");
             Console.WriteLine("Ctrl+C ends it.");
             var ended = new ManualResetEventSlim();
             Console.CancelKeyPress += (_, e) => { e.Cancel = true; ended.Set(); };

@@ -11,11 +11,18 @@ namespace ServicesStandIn
 
         readonly HttpListener m_Listener = new();
         readonly LanguageService m_Language;
+        readonly Vies m_Vies;
+        readonly Dpd m_Dpd;
+
+        /// <summary>The Bot API, for in-process tests to queue updates and read the sent messages.</summary>
+        public BotApi Bot { get; } = new();
 
         public StandInServer(string url, string dataDir)
         {
             m_Listener.Prefixes.Add(url.EndsWith("/") ? url : url + "/");
             m_Language = new LanguageService(dataDir);
+            m_Vies = new Vies(dataDir);
+            m_Dpd = new Dpd(dataDir);
         }
 
         public void Start()
@@ -42,6 +49,12 @@ namespace ServicesStandIn
             {
                 if (path == "/language")
                     Reply(context, 200, "text/xml; charset=utf-8", SoapEnvelope(m_Language.Answer(SoapOperation(body))));
+                else if (path == "/vies")
+                    Reply(context, 200, "text/xml; charset=utf-8", SoapEnvelope(m_Vies.Answer(SoapOperation(body))));
+                else if (path == "/dpd")
+                    Reply(context, 200, "text/xml; charset=utf-8", SoapEnvelope(m_Dpd.Answer(SoapOperation(body))));
+                else if (path.StartsWith("/bot") || path.StartsWith("/test/"))
+                    Bot.Handle(context, path, body);
                 else
                     Reply(context, 404, "text/plain", "not found");
             }

@@ -30,24 +30,18 @@ public abstract class DbTest
     }
 
     /// <summary>Runs one statement; the properties of values are its parameters.</summary>
-    public static void Exec(string sql, object values = null)
-    {
-        using var db = Db.Get();
-        var cmd = db.CreateCommand();
-        cmd.CommandText = sql;
-        foreach (PropertyInfo p in values?.GetType().GetProperties() ?? [])
-            Db.SetParam(cmd, "@" + p.Name, p.GetValue(values));
-        cmd.ExecuteNonQuery();
-    }
+    public static void Exec(string sql, object values = null) => Run(sql, values, cmd => cmd.ExecuteNonQuery());
 
-    public static object Scalar(string sql, object values = null)
+    public static object Scalar(string sql, object values = null) => Run(sql, values, cmd => cmd.ExecuteScalar());
+
+    static object Run(string sql, object values, Func<System.Data.IDbCommand, object> execute)
     {
         using var db = Db.Get();
         var cmd = db.CreateCommand();
         cmd.CommandText = sql;
         foreach (PropertyInfo p in values?.GetType().GetProperties() ?? [])
             Db.SetParam(cmd, "@" + p.Name, p.GetValue(values));
-        return cmd.ExecuteScalar();
+        return execute(cmd);
     }
 
     public static void AddCountry(int id, string name, string code, bool isEu, Guid langId)

@@ -17,15 +17,26 @@ public static class Services
 
     public static string Url { get; private set; }
 
+    public static StandInServer Server => s_Server;
+
+    public static int FreePort()
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return port;
+    }
+
     public static void Start()
     {
         if (s_Server != null)
             return;
 
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        Url = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
-        probe.Stop();
+        // The program waits on its Bot API calls (Wait()) on pool threads while the stand-in answers
+        // on others: enough threads from the start keep a two-core machine from starving.
+        ThreadPool.SetMinThreads(32, 32);
+        Url = $"http://127.0.0.1:{FreePort()}/";
 
         string langDb = Path.Combine(Path.GetTempPath(), $"sysania-lang-{Guid.NewGuid():N}.db");
         Environment.SetEnvironmentVariable("SYSANIA_LANG_DB", $"Data Source={langDb};Schema={Path.Combine(AppContext.BaseDirectory, "language.sql")}");

@@ -7,11 +7,14 @@ namespace sysaNia.Utils.Helper
     public static class TelegramHelper
     {
         private static string BotId
-            => "<telegram-bot-token>";
+            => Environment.GetEnvironmentVariable("SYSANIA_TELEGRAM_TOKEN") ?? "<telegram-bot-token>";
+
+        private static TelegramBotClientOptions BotOptions
+            => new(BotId, Environment.GetEnvironmentVariable("SYSANIA_TELEGRAM_API"));
 
         public static async void CheckUpdates()
         {
-            TelegramBotClient botClient = new(BotId);
+            TelegramBotClient botClient = new(BotOptions);
 
             int? offset = TelegramUpdate.GetLast()?.Id + 1;
 
@@ -46,20 +49,20 @@ namespace sysaNia.Utils.Helper
         private static void AddSubscriber(TelegramUpdate createdUpdate)
         {
             TelegramSubscriber.Add(createdUpdate);
-            TelegramBotClient botClient = new(BotId);
+            TelegramBotClient botClient = new(BotOptions);
             botClient.SendMessage(new Telegram.Bot.Types.ChatId(createdUpdate.ChatId), "Подписка активна").Wait();
         }
         private static void RemoveSubscriber(TelegramUpdate createdUpdate)
         {
             TelegramSubscriber.Remove(createdUpdate);
-            TelegramBotClient botClient = new(BotId);
+            TelegramBotClient botClient = new(BotOptions);
             botClient.SendMessage(new Telegram.Bot.Types.ChatId(createdUpdate.ChatId), "Подписка приостановлена").Wait();
         }
 
         private static void BroadcastMessage(string message)
         {
             if (string.IsNullOrEmpty(message)) return;
-            TelegramBotClient botClient = new(BotId);
+            TelegramBotClient botClient = new(BotOptions);
 
             IEnumerable<TelegramSubscriber> subscribers = TelegramSubscriber.GetList();
 
