@@ -76,7 +76,7 @@ public class TranslateTests : DbTest
     [Fact]
     public void EditorCallsReachTheLanguageService()
     {
-        var editor = new EditorServiceClient(EditorServiceClient.EndpointConfiguration.BasicHttpBinding_IEditorService, Services.Url + "language");
+        var editor = new EditorServiceClient();
         var info = new InfoServiceClient();
         Guid admin = Guid.NewGuid(), group = Guid.NewGuid(), process = Guid.NewGuid(), lang = Guid.NewGuid();
 

@@ -141,7 +141,7 @@ namespace LanguageServiceReference {
         
         private static System.ServiceModel.EndpointAddress GetEndpointAddress(EditorServiceClient.EndpointConfiguration endpointConfiguration) {
             if ((endpointConfiguration == EditorServiceClient.EndpointConfiguration.BasicHttpBinding_IEditorService)) {
-                return new System.ServiceModel.EndpointAddress("http://translate.cyvotro.example/CyvotroLanguageService.svc");
+                return new System.ServiceModel.EndpointAddress(System.Environment.GetEnvironmentVariable("SYSANIA_LANG_SERVICE") ?? "http://translate.cyvotro.example/CyvotroLanguageService.svc");
             }
             throw new System.InvalidOperationException(string.Format("Could not find endpoint with name \'{0}\'.", endpointConfiguration));
         }
