@@ -5,7 +5,8 @@
  * them); sendMessage keeps each message and answers with it as a Message. Any token is taken.
  *
  * For the tester: POST /test/updates with {"chat_id", "from_id", "username", "language_code", "text"}
- * queues a message to the bot as the next update (and answers with it); GET /test/messages lists the
+ * queues a message to the bot as the next update (and answers with it; "kind": "edited_message", say,
+ * sends it as that kind of update instead); GET /test/messages lists the
  * messages the bot sent. In-process tests call the public methods.
  */
 using System.Net;
@@ -69,12 +70,12 @@ namespace ServicesStandIn
         JsonNode TestUpdate(JsonObject args)
         {
             long chatId = Long(args, "chat_id") ?? Long(args, "from_id") ?? throw new BotError("chat_id is empty");
-            QueueUpdate(chatId, Long(args, "from_id") ?? chatId, (string)args["username"], (string)args["language_code"], (string)args["text"]);
+            QueueUpdate(chatId, Long(args, "from_id") ?? chatId, (string)args["username"], (string)args["language_code"], (string)args["text"], (string)args["kind"] ?? "message");
             return m_Updates[^1].DeepClone();
         }
 
-        /// <summary>Queues a text message sent to the bot as the next update and returns its update_id.</summary>
-        public int QueueUpdate(long chatId, long fromId, string username, string languageCode, string text)
+        /// <summary>Queues a text message sent to the bot as the next update (of that kind) and returns its update_id.</summary>
+        public int QueueUpdate(long chatId, long fromId, string username, string languageCode, string text, string kind = "message")
         {
             lock (this)
             {
@@ -85,7 +86,7 @@ namespace ServicesStandIn
                     from["language_code"] = languageCode;
                 JsonObject message = Message(chatId, text);
                 message["from"] = from;
-                m_Updates.Add(new JsonObject { ["update_id"] = m_NextUpdateId, ["message"] = message });
+                m_Updates.Add(new JsonObject { ["update_id"] = m_NextUpdateId, [kind] = message });
                 return m_NextUpdateId++;
             }
         }

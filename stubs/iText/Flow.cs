@@ -164,6 +164,10 @@ namespace iText.Layout
                         Flatten(q, s.With(q), width, runs);
                         runs.Add(new Gap(qp.R + qm.R));
                         break;
+                    case Image image when image.XObject != null:
+                        var form = image.XObject;
+                        runs.Add(new Box(form.BBox.Width, form.BBox.Height, form.Place));
+                        break;
                     case Image image:
                         var im = Edges(image, "Margin", 0, 0);
                         var (img, w, h) = Picture(image, width - im.L - im.R);

@@ -125,6 +125,46 @@ namespace iText.Kernel.Pdf.Canvas
     }
 }
 
+namespace iText.Kernel.Pdf.Xobject
+{
+    using iText.Kernel.Geom;
+    using iText.Layout;
+    using PdfSharp.Drawing;
+
+    /// <summary>
+    /// A form XObject: content that shows wherever it was put, also what is drawn into it after that
+    /// (each place is painted with the content it has and with all that is drawn into it later).
+    /// </summary>
+    public class PdfFormXObject
+    {
+        readonly List<Painter> m_Content = new();
+        readonly List<(XGraphics G, double X, double Top)> m_Places = new();
+
+        public PdfFormXObject(Rectangle bBox)
+        {
+            BBox = bBox;
+        }
+
+        internal Rectangle BBox { get; }
+
+        /// <summary>Puts it on a page with its top left at (x, top), in points from the page's top left.</summary>
+        internal void Place(XGraphics g, double x, double top)
+        {
+            m_Places.Add((g, x, top));
+            foreach (var paint in m_Content)
+                paint(g, x, top);
+        }
+
+        /// <summary>Draws into it, from its own top left, at every place it stands.</summary>
+        internal void Draw(Painter paint)
+        {
+            m_Content.Add(paint);
+            foreach (var (g, x, top) in m_Places)
+                paint(g, x, top);
+        }
+    }
+}
+
 namespace iText.Kernel.Events
 {
     using iText.Kernel.Pdf;

@@ -13,6 +13,7 @@ namespace iText.Layout
     using iText.Kernel.Geom;
     using iText.Kernel.Pdf;
     using iText.Kernel.Pdf.Canvas;
+    using iText.Kernel.Pdf.Xobject;
     using iText.Layout.Borders;
     using iText.Layout.Element;
     using iText.Layout.Properties;
@@ -186,6 +187,8 @@ namespace iText.Layout
     {
         readonly PdfCanvas m_Canvas;
         readonly Rectangle m_Area;
+        readonly PdfFormXObject m_XObject;
+        readonly PdfDocument m_Pdf;
         double m_Y;
 
         public Canvas(PdfCanvas pdfCanvas, Rectangle rootArea)
@@ -193,6 +196,31 @@ namespace iText.Layout
             m_Canvas = pdfCanvas;
             m_Area = rootArea;
             m_Y = PdfPage.Height - rootArea.Y - rootArea.Height;
+        }
+
+        public Canvas(PdfFormXObject formXObject, PdfDocument pdfDocument)
+        {
+            m_XObject = formXObject;
+            m_Pdf = pdfDocument;
+        }
+
+        /// <summary>
+        /// Draws the paragraph into the form XObject: the bottom of its box at y, and x its left, middle
+        /// or right, from the XObject's bottom left. As in iText, without margins and with a leading of 1
+        /// unless it has one.
+        /// </summary>
+        public Canvas ShowTextAligned(Paragraph p, float x, float y, TextAlignment textAlign)
+        {
+            p.SetMargin(0);
+            if (p.Get<float?>("Leading") == null)
+                p.SetMultipliedLeading(1);
+            var style = new Style { Font = m_Pdf.Owner?.Get<PdfFont>("Font") };
+            double width = m_Pdf.Flow.NaturalWidth(p, style) + 1;
+            var body = Flow.Stack(m_Pdf.Flow.Block(p, width, style));
+            double dx = textAlign switch { TextAlignment.CENTER => -width / 2, TextAlignment.RIGHT => -width, _ => 0 };
+            double bottom = m_XObject.BBox.Height - y;
+            m_XObject.Draw((g, left, top) => body.Paint(g, left + x + dx, top + bottom - body.Height));
+            return this;
         }
 
         /// <summary>Draws the element now, below what this canvas drew before, from the top of its area.</summary>
@@ -248,7 +276,15 @@ namespace iText.Layout.Element
             Data = img;
         }
 
+        public Image(iText.Kernel.Pdf.Xobject.PdfFormXObject xObject)
+        {
+            XObject = xObject;
+        }
+
         internal ImageData Data { get; }
+
+        /// <summary>The form XObject it shows, in place of image data.</summary>
+        internal iText.Kernel.Pdf.Xobject.PdfFormXObject XObject { get; }
     }
 
     public abstract class BlockElement<T> : iText.Layout.ElementPropertyContainer<T>, IBlockElement where T : BlockElement<T>

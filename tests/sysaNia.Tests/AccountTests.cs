@@ -29,15 +29,17 @@ public class AccountTests : DbTest
         acc.Pass = "tajne";
         acc.PassRepeat = "jine";
         acc.Phone = "+420 111";
+        acc.IsStorage = true;
         acc.Update();
         Assert.Equal(DBNull.Value, Scalar("SELECT [pass] FROM [account] WHERE [id_number]='100'"));
         Assert.Equal("+420 111", Account.GetById("CZ", "100").Phone);
+        Assert.True(Account.GetById("CZ", "100").IsStorage);
 
         acc.PassRepeat = "tajne";
-        acc.IsStorage = true;
+        acc.IsStorage = false;
         acc.Update();
         Assert.Equal(Account.GetPassHash("tajne"), Scalar("SELECT [pass] FROM [account] WHERE [id_number]='100'"));
-        Assert.True(Account.GetById("CZ", "100").IsStorage);
+        Assert.False(Account.GetById("CZ", "100").IsStorage);
     }
 
     [Fact]

@@ -88,6 +88,9 @@ public class NetworkTests : DbTest
         Assert.Null(LevelStat.Get("CZ", "300"));
         Assert.Equal(3, Scalar("SELECT COUNT(*) FROM [level_stat_history]"));
         Assert.Equal("200", Scalar("SELECT [id_child_number] FROM [level_stat_history] WHERE [childs_diff]=1"));
+
+        Assert.ThrowsAny<Exception>(() => LevelStat.Add(null, "300", 7, 5m, null, null, 0));
+        Assert.Equal(3, Scalar("SELECT COUNT(*) FROM [level_stat_history]"));
     }
 
     [Fact]

@@ -162,9 +162,9 @@ public class OrderTests : DbTest
     [Fact]
     public void InvoiceNumberIsKeptContinuedOrStartsTheMonth()
     {
-        long monthStart = long.Parse($"{DateTime.Now:yyyyMM}0001");
-        AddOrder("CZ", "100", id: 101, invoice: 2024010007);
-        Order kept = Order.GetById(AddOrder("CZ", "100", id: 102, invoice: 2024010003));
+        long monthStart = long.Parse($"{DateTime.Now:yyMM}0001");
+        AddOrder("CZ", "100", id: 101, invoice: 24010007);
+        Order kept = Order.GetById(AddOrder("CZ", "100", id: 102, invoice: 24010003));
         Order first = Order.GetById(AddOrder("CZ", "100", id: 103));
         Order next = Order.GetById(AddOrder("CZ", "100", id: 104));
 
@@ -172,7 +172,7 @@ public class OrderTests : DbTest
         first.RegisterInvoiceNumber();
         next.RegisterInvoiceNumber();
 
-        Assert.Equal(2024010003, Order.GetById(102).InvoiceNumber);
+        Assert.Equal(24010003, Order.GetById(102).InvoiceNumber);
         Assert.Equal(monthStart, Order.GetById(103).InvoiceNumber);
         Assert.Equal(monthStart + 1, next.InvoiceNumber);
     }

@@ -16,7 +16,7 @@ public class PdfTests : DbTest
         Address.Create("CZ", "100", "Jana Nováková", null, "Masarykova 1", "Brno", "602 00", 1);
         AddProduct(1);
         AddProduct(2);
-        AddOrder("CZ", "100", id: 101, proform: 24010007, invoice: 2024010007);
+        AddOrder("CZ", "100", id: 101, proform: 24010007, invoice: 24010007);
     }
 
     static string Text(byte[] pdf)
@@ -87,7 +87,7 @@ public class PdfTests : DbTest
     [Fact]
     public void InvoiceRegistersItsNumberAndShowsTheSumsInTheOrdersCurrency()
     {
-        long number = long.Parse($"{DateTime.Now:yyyyMM}0001");
+        long number = long.Parse($"{DateTime.Now:yyMM}0001");
         Order order = OrderWithLines(2, 0m, 0m);
 
         string text = Text(PdfHelper.Invoice(CzLang, order));
@@ -114,5 +114,29 @@ public class PdfTests : DbTest
         Assert.Contains("Zinek", text);
         Assert.Contains("Masarykova 1", text);
         Assert.DoesNotContain("Kč", text);
+    }
+
+    [Fact]
+    public void EveryPageOfALongBillShowsThePageCount()
+    {
+        int id = AddOrder("CZ", "100", id: 102);
+        for (int product = 3; product <= 60; product++)
+        {
+            AddProduct(product);
+            AddLine(id, product, 1, 10m);
+        }
+
+        using PdfDocument doc = PdfDocument.Open(PdfHelper.Bill(CzLang, Order.GetById(id, true)));
+
+        var pages = doc.GetPages().ToList();
+        Assert.True(pages.Count > 1);
+        foreach (var page in pages)
+        {
+            // The footer's "Page: n / " is the lowest "/" on the page; the count stands right after it.
+            var slash = page.Letters.Where(x => x.Value == "/").MinBy(x => x.StartBaseLine.Y);
+            var after = page.Letters.Where(x => x.StartBaseLine.X > slash.EndBaseLine.X && x.StartBaseLine.X < slash.EndBaseLine.X + 20
+                && Math.Abs(x.StartBaseLine.Y - slash.StartBaseLine.Y) < 8);
+            Assert.Equal(pages.Count.ToString(), string.Concat(after.OrderBy(x => x.StartBaseLine.X).Select(x => x.Value)).Trim());
+        }
     }
 }

@@ -49,6 +49,8 @@ public class ProductTests : DbTest
         Assert.Equal((501, 77, "8594000000017", 2, 60), (product.OurProductId, product.ProducerId, product.Barcode, product.DayRecomendation, product.TotalCount));
         Assert.Equal((true, false, true, false, true, false, true, false, true),
             (product.IsGmoFree, product.IsVegano, product.IsGlutenFree, product.IsSoyFree, product.IsNoEurope, product.IsLab, product.IsCer, product.IsVeganCapsule, product.IsPregnat));
+        Assert.Equal(("V1", "H2"), (product.V, product.H));
+        Assert.Equal(("V1", "H2"), (Product.GetList().Single().V, Product.GetList().Single().H));
     }
 
     [Fact]

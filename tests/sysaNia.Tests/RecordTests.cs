@@ -25,7 +25,8 @@ public class RecordTests : DbTest
         Bank.AddAccount("CZK", "Koruna", 1m, "Kč", 1, "2000145399/0800", "CZ65 0800", "GIBACZPX", 7);
         Bank.AddAccount("EUR", "Euro", 0.04m, "€", 0, null, null, null, 8);
         Bank.UpdateAccount(2, "CZ11 2010", "FIOBCZPP", "2100000002/2010", "EUR", "Euro", 0.04m, "€", 0, 8);
-        Assert.Equal(new[] { ("2000145399/0800", 1), ("2100000002/2010", 2) }, Bank.GetAccount().Select(x => (x.Account_number, x.Id)));
+        Bank.AddAccount("USD", "Dollar", 0.05m, "$", 0, null, null, null, 9);
+        Assert.Equal(new[] { ("2000145399/0800", 1), ("2100000002/2010", 2), (null, 3) }, Bank.GetAccount().Select(x => (x.Account_number, x.Id)).OrderBy(x => x.Id));
 
         Bank.AddBankItem(1, new DateTime(2024, 5, 6, 14, 30, 0), 5, "may.pdf", [1, 2]);
         Bank.AddBankItem(2, null, 6, null, null);

@@ -15,6 +15,7 @@ public class TelegramTests : DbTest
         Services.Start();
         Environment.SetEnvironmentVariable("SYSANIA_TELEGRAM_TOKEN", "123456:TEST-token");
         Environment.SetEnvironmentVariable("SYSANIA_TELEGRAM_API", Services.Url);
+        Environment.SetEnvironmentVariable("SYSANIA_TELEGRAM_USERS", "7, 8");
         Bot.Clear();
     }
 
@@ -36,13 +37,14 @@ public class TelegramTests : DbTest
     [Fact]
     public void CheckUpdatesStoresEachUpdateAndStartSubscribesTheSenderOnce()
     {
+        Bot.QueueUpdate(90, 9, "cizi", "en", "/start");
         int first = Bot.QueueUpdate(70, 7, "jana", "cs", "/start");
         Bot.QueueUpdate(80, 8, null, null, "Dobrý den");
         Bot.QueueUpdate(70, 7, "jana", "cs", " /Start ");
 
         CheckUpdates(2);
 
-        Assert.Equal(3, Scalar("SELECT COUNT(*) FROM [telegram_updates]"));
+        Assert.Equal(4, Scalar("SELECT COUNT(*) FROM [telegram_updates]"));
         Assert.Equal("Dobrý den", Scalar("SELECT [text] FROM [telegram_updates] WHERE [id]=@id AND [chat_id]=@chat AND [from_id]=@from AND [from_name] IS NULL", new { id = first + 1, chat = 80, from = 8 }));
         TelegramUpdate last = TelegramUpdate.GetLast();
         Assert.Equal((first + 2, 70L, 7L, "jana", "cs", " /Start "), (last.Id, last.ChatId, last.FromId, last.FromUsername, last.FromLang, last.MessageText));
@@ -64,6 +66,19 @@ public class TelegramTests : DbTest
         Assert.Equal(3, Scalar("SELECT COUNT(*) FROM [telegram_updates]"));
         Assert.Equal(8, Assert.Single(TelegramSubscriber.GetList()).UserId);
         Assert.Equal((70L, "Подписка приостановлена"), Bot.Messages[2]);
+    }
+
+    [Fact]
+    public void AnUpdateWithoutAMessageIsPassedOver()
+    {
+        Bot.QueueUpdate(70, 7, "jana", "cs", "/start", "edited_message");
+        int start = Bot.QueueUpdate(80, 8, "petr", "ru", "/start");
+
+        CheckUpdates(1);
+
+        Assert.Equal((80L, "Подписка активна"), Assert.Single(Bot.Messages));
+        Assert.Equal(start, TelegramUpdate.GetLast().Id);
+        Assert.Equal(1, Scalar("SELECT COUNT(*) FROM [telegram_updates]"));
     }
 
     /// <summary>An order of Jana's in euros (id 7, week 19 of 2024), of 2 Vitamin C at 10 and 3 Zinek at 5.50, and two subscribers.</summary>

@@ -47,6 +47,7 @@ public class TokenTests : DbTest
         Assert.Equal(captcha.Bmp, stored.Bmp);
         Assert.Equal((byte)'B', stored.Bmp[0]);
         Assert.True(Captcha.Check(captcha.Id, captcha.Code.ToString()));
+        Assert.False(Captcha.Check(captcha.Id, captcha.Code.ToString()));
         Assert.False(Captcha.Check(captcha.Id, (captcha.Code + 1).ToString()));
         Assert.False(Captcha.Check(captcha.Id, "abc"));
         Assert.False(Captcha.Check(Guid.NewGuid(), captcha.Code.ToString()));

@@ -137,7 +137,7 @@ namespace sysaNia.Models
                 {
                     list.Add(new Bank
                     {
-                        account_number = dr.GetString(0),
+                        account_number = dr.IsDBNull(0) ? null : dr.GetString(0),
                         Id = dr.GetInt32(1)
                     });
                 }

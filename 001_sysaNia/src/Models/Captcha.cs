@@ -67,7 +67,13 @@ namespace sysaNia.Models {
 			if (captcha.Code != int_code) {
 				return false;
 			}
-			return true;
+			// a solved captcha is used up: only the check that removes it passes
+			using (IDbConnection db = Db.Get()) {
+				IDbCommand cmd = db.CreateCommand();
+				cmd.CommandText = SQL("DELETE FROM [captcha] WHERE [id]=@id");
+				SetParam(cmd, "@id", id);
+				return cmd.ExecuteNonQuery() > 0;
+			}
 		}
 		public static Captcha GetById(Guid id) {
 			using (IDbConnection db = Db.Get()) {

@@ -101,6 +101,7 @@ namespace sysaNia.Models {
                     tran.Commit();
                 } catch {
                     tran.Rollback();
+                    throw;
                 }
             }
             ForceCacheUpdate();

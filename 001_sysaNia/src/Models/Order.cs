@@ -619,7 +619,7 @@ namespace sysaNia.Models
                     long maxNum = (long)v;
 
                     // пробуем сформировать новый
-                    long mustNum = long.Parse(string.Format("{0:D2}{1:D2}0001", DateTime.Now.Year, DateTime.Now.Month));
+                    long mustNum = long.Parse(string.Format("{0:D2}{1:D2}0001", DateTime.Now.Year - 2000, DateTime.Now.Month));
                     long newNum = maxNum + 1;
 
                     if (newNum < mustNum)

@@ -86,7 +86,9 @@ public partial class Product : CommunityToolkit.Mvvm.ComponentModel.ObservableOb
             IsCer = dr.GetByte(19) > 0,
             IsVeganCapsule = dr.GetByte(20) > 0,
             IsPregnat = dr.GetByte(21) > 0,
-            StarRate = dr.GetDouble(22)
+            StarRate = dr.GetDouble(22),
+            V = dr.IsDBNull(24) ? null : dr.GetString(24),
+            H = dr.IsDBNull(25) ? null : dr.GetString(25)
         };
     }
     //методы

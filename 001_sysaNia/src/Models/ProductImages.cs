@@ -37,7 +37,9 @@ public partial class ProductImages: ObservableObject
         {
             Id = dr.GetInt32(0),
             ProductId = dr.IsDBNull(1) ? 0 : dr.GetInt32(1),
-            FileName = dr.GetString(2)
+            FileName = dr.GetString(2),
+            PreviewWidth = dr.IsDBNull(3) ? 0 : dr.GetInt32(3),
+            PreviewHeight = dr.IsDBNull(4) ? 0 : dr.GetInt32(4)
         };
     }
 

@@ -86,12 +86,17 @@ public static class Translate
         InfoServiceClient client = new InfoServiceClient();
 
         // LangList is cleared and refilled in place, so anyone holding the list sees the new
-        // contents.
-        LangList.Clear();
-        foreach (var l in client.GetSoftwareLanguageList("prirolia"))
-            LangList.Add(l);
+        // contents. It is refilled under CacheLock, as GetLang reads it, and the loop below goes
+        // over this refresh's own list, so neither another refresh nor a reader meets it half done.
+        var langs = client.GetSoftwareLanguageList("prirolia");
+        lock (CacheLock)
+        {
+            LangList.Clear();
+            foreach (var l in langs)
+                LangList.Add(l);
+        }
 
-        foreach (var l in LangList)
+        foreach (var l in langs)
         {
             var data = client.GetLanguage(ProjectId, l.Id);
             // A language for which the service returns null keeps whatever dictionary it had
@@ -151,9 +156,12 @@ public static class Translate
         UpdateLangData();
         // Returns the first LangList entry with the given id, or null when the current list has
         // none.
-        if (LangList.Where(x => x.Id == langId).Any() == false)
-            return null;
-        return LangList.Where(x => x.Id == langId).First();
+        lock (CacheLock)
+        {
+            if (LangList.Where(x => x.Id == langId).Any() == false)
+                return null;
+            return LangList.Where(x => x.Id == langId).First();
+        }
     }
 
     /// <summary>

@@ -9,6 +9,7 @@ using iText.IO.Image;
 using iText.Kernel.Font;
 using iText.Kernel.Pdf;
 using iText.Kernel.Pdf.Canvas;
+using iText.Kernel.Pdf.Xobject;
 using iText.Kernel.Colors;
 using iText.Kernel.Events;
 using iText.Kernel.Geom;
@@ -252,7 +253,7 @@ namespace sysaNia.Utils.Helper
             Order Order;
             string FooterNumber;
 
-            Paragraph placeholder;
+            PdfFormXObject placeholder;
 
             public Footer(Guid langId, Order order, string footerNumber)
             {
@@ -260,7 +261,7 @@ namespace sysaNia.Utils.Helper
                 Order = order;
                 FooterNumber = footerNumber;
 
-                placeholder = new Paragraph();
+                placeholder = new PdfFormXObject(new Rectangle(0, 0, side, side));
             }
         }
     }

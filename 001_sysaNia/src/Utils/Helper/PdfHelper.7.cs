@@ -67,7 +67,7 @@ namespace sysaNia.Utils.Helper
                     .Add(Translate.Get(LangId, "PDF_Proform_Page") + ": ")
                     .Add(pageNumber.ToString())
                     .Add(" / ")
-                    .Add(placeholder));
+                    .Add(new Image(placeholder)));
                 table.AddCell(cell);
 
                 cell = new Cell(1, 1).SetWidth(188).SetPaddingRight(10)
@@ -84,7 +84,7 @@ namespace sysaNia.Utils.Helper
 
             public void WriteTotal(PdfDocument pdf)
             {
-                placeholder.Add(pdf.GetNumberOfPages().ToString());
+                new Canvas(placeholder, pdf).ShowTextAligned(new Paragraph(pdf.GetNumberOfPages().ToString()).SetFontSize(8), 0, 0, TextAlignment.LEFT).Close();
             }
         }
     }

@@ -12,6 +12,11 @@ namespace sysaNia.Utils.Helper
         private static TelegramBotClientOptions BotOptions
             => new(BotId, Environment.GetEnvironmentVariable("SYSANIA_TELEGRAM_API"));
 
+        // Only the Telegram users named in SYSANIA_TELEGRAM_USERS (their ids, comma-separated) may subscribe.
+        private static bool IsAllowedUser(long userId)
+            => (Environment.GetEnvironmentVariable("SYSANIA_TELEGRAM_USERS") ?? string.Empty)
+                .Split(',', StringSplitOptions.TrimEntries).Contains(userId.ToString());
+
         public static async void CheckUpdates()
         {
             TelegramBotClient botClient = new(BotOptions);
@@ -22,6 +27,8 @@ namespace sysaNia.Utils.Helper
 
             foreach (Telegram.Bot.Types.Update update in updates)
             {
+                if (update.Message == null)
+                    continue;
                 TelegramUpdate createdUpdate = TelegramUpdate.Create(new TelegramUpdate()
                 {
                     Id = update.Id,
@@ -38,7 +45,7 @@ namespace sysaNia.Utils.Helper
                 if (createdUpdate != null && !string.IsNullOrEmpty(createdUpdate.MessageText))
                 {
                     string message = createdUpdate.MessageText.Trim().ToLower();
-                    if (message == "/start")
+                    if (message == "/start" && IsAllowedUser(createdUpdate.FromId))
                         AddSubscriber(createdUpdate);
                     if (message == "/end")
                         RemoveSubscriber(createdUpdate);
