@@ -10,6 +10,7 @@ liberation=/usr/share/fonts/truetype/liberation
 ln -sf "$carlito/Carlito-Regular.ttf" "$fonts/calibri.TTF"
 ln -sf "$carlito/Carlito-Italic.ttf" "$fonts/calibrii.TTF"
 ln -sf "$carlito/Carlito-Bold.ttf" "$fonts/calibrib.TTF"
+ln -sf "$carlito/Carlito-BoldItalic.ttf" "$fonts/calibriz.TTF"
 ln -sf "$liberation/LiberationSerif-Regular.ttf" "$fonts/times.TTF"
 ln -sf "$liberation/LiberationSerif-Italic.ttf" "$fonts/timesi.TTF"
 ln -sf "$liberation/LiberationSerif-Bold.ttf" "$fonts/timesbd.TTF"

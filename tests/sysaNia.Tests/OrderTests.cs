@@ -178,11 +178,14 @@ public class OrderTests : DbTest
     }
 
     [Fact]
-    public void NumberingWithoutAnyNumberedOrderFails()
+    public void NumberingWithoutAnyNumberedOrderStartsTheMonth()
     {
-        Order order = Order.GetById(AddOrder("CZ", "100"));
+        long monthStart = long.Parse($"{DateTime.Now:yyMM}0001");
+        Order order = Order.GetById(AddOrder("CZ", "100", id: 101));
 
-        Assert.Throws<InvalidOperationException>(order.RegisterProformNumber);
-        Assert.Null(Order.GetById(order.Id).ProformNumber);
+        order.RegisterProformNumber();
+        order.RegisterInvoiceNumber();
+
+        Assert.Equal((monthStart, monthStart), (Order.GetById(order.Id).ProformNumber, Order.GetById(order.Id).InvoiceNumber));
     }
 }

@@ -32,7 +32,7 @@ namespace sysaNia.Models {
 			ClearOld();
 			Guid id = Guid.NewGuid();
 			int code = GetCode();
-			Bitmap bitmap = GetBitmap(code);
+			using Bitmap bitmap = GetBitmap(code);
 			DateTime now = DateTime.Now;
 			byte[] bitmapBytes;
 			using (MemoryStream ms = new()) {

@@ -557,7 +557,7 @@ namespace sysaNia.Models
                     cmd.CommandText = Db.SQL("SELECT MAX([proform_number]) FROM [order] WHERE [id]>100");
                     v = cmd.ExecuteScalar();
                     if (v == null || v == DBNull.Value)
-                        throw new InvalidOperationException();
+                        v = 0L;
 
 
                     long maxNum = (long)v;
@@ -613,7 +613,7 @@ namespace sysaNia.Models
                     cmd.CommandText = Db.SQL("SELECT MAX([invoice_number]) FROM [order] WHERE [id]>100");
                     v = cmd.ExecuteScalar();
                     if (v == null || v == DBNull.Value)
-                        throw new InvalidOperationException();
+                        v = 0L;
 
 
                     long maxNum = (long)v;

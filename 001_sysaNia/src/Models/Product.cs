@@ -178,7 +178,7 @@ public partial class Product : CommunityToolkit.Mvvm.ComponentModel.ObservableOb
         var cmd = db.CreateCommand();
         cmd.CommandText = "Select * FROM product WHERE barcode LIKE @barcode";
         Db.SetParam(cmd, "@barcode", "%" + barcode);
-        var dr = cmd.ExecuteReader();
+        using var dr = cmd.ExecuteReader();
         if (!dr.Read()) return null;
         return FromDataReader(dr);
     }
@@ -190,7 +190,7 @@ public partial class Product : CommunityToolkit.Mvvm.ComponentModel.ObservableOb
         var cmd = db.CreateCommand();
         cmd.CommandText = Db.SQL("SELECT * FROM product WHERE producer_id = @codepost");
         Db.SetParam(cmd, "@codepost", codepost);
-        var dr = cmd.ExecuteReader();
+        using var dr = cmd.ExecuteReader();
         if (!dr.Read()) return null;
         return FromDataReader(dr);
     }

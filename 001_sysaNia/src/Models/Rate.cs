@@ -53,7 +53,7 @@ namespace sysaNia.Models {
                 Db.SetParam(cmdIns, "@idCode", idCode);
                 Db.SetParam(cmdIns, "@idNumber", idNumber);
                 Db.SetParam(cmdIns, "@pId", productId);
-                Db.SetParam(cmdIns, "@ts", DateTime.Now);
+                Db.SetParam(cmdIns, "@ts", ts);
                 Db.SetParam(cmdIns, "@rate", rate);
                 Db.SetParam(cmdIns, "@comment", comment);
                 cmdIns.ExecuteNonQuery();

@@ -128,8 +128,11 @@ namespace sysaNia.Models {
 
         public bool UpdateCount(int productId, int newCount, string V, string H) {
             var itm = Items.FirstOrDefault(x => x.ProductId == productId && x.StorageId == Id);
-            if (itm != null)
+            if (itm != null) {
                 itm.Count = newCount;
+                itm.V = V;
+                itm.H = H;
+            }
             else
                 Items.Add(new StorageItem {
                     StorageId = Id,

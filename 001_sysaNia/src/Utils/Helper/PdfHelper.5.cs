@@ -137,7 +137,7 @@ namespace sysaNia.Utils.Helper
                                     .SetPadding(0)
                                     .SetMargin(0)
                                     .SetBorder(Border.NO_BORDER)
-                                    .Add(new Paragraph(order.Paid.HasValue ? order.Paid.Value.ToString("dd.MM.yyyy") : string.Empty).SetTextAlignment(TextAlignment.RIGHT))
+                                    .Add(new Paragraph(order.Created.HasValue ? order.Created.Value.ToString("dd.MM.yyyy") : string.Empty).SetTextAlignment(TextAlignment.RIGHT))
                                     )
                                 )
                             )

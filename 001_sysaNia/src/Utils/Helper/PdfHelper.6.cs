@@ -192,7 +192,7 @@ namespace sysaNia.Utils.Helper
                 string fontRegular = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Fonts), "calibri.TTF");
                 string fontItalic = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Fonts), "calibrii.TTF");
                 string fontBold = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Fonts), "calibrib.TTF");
-                string fontBoldItalic = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Fonts), "calibrib.TTF");
+                string fontBoldItalic = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Fonts), "calibriz.TTF");
 
                 PdfFont regular = PdfFontFactory.CreateFont(fontRegular, PdfFontFactory.EmbeddingStrategy.FORCE_EMBEDDED);
                 PdfFont italic = PdfFontFactory.CreateFont(fontItalic, PdfFontFactory.EmbeddingStrategy.FORCE_EMBEDDED);
