@@ -71,7 +71,7 @@ public class NetworkTests : DbTest
         Assert.Null(BonusHistory.Create("CZ", "999", order, 5m, BonusHistory.BonusHistoryReasonEnum.Gift));
         Assert.Equal(BonusHistory.BonusHistoryReasonEnum.Gift, BonusHistory.Create("CZ", "100", order, 5m, BonusHistory.BonusHistoryReasonEnum.Gift).Reason);
 
-        Account.UpdateProductAndPrice("CZ", "200", 2.5m);
+        Account.AddBonusBalance("CZ", "200", 2.5m);
         Assert.Equal(13.5m, Account.GetById("CZ", "200").BonusBalance);
     }
 

@@ -63,11 +63,11 @@ public class RecordTests : DbTest
         Suppliers bio = Suppliers.GetList().First();
         Assert.Equal(("12345678", "Polní 3", 77900, "bio@example.com", null), (bio.Ico, bio.Address, bio.ZipCode, bio.Email, bio.Phone2));
         Suppliers.Update(bio.Id, "Bio CZ s.r.o.", "87654321", "CZ87654321", "Polní 5", "Olomouc", 77900, "CZ", "+420 585 111 111", null, null, "info@example.com");
-        Assert.Equal(("Bio CZ s.r.o.", "87654321", "info@example.com"), (Suppliers.GetListById(bio.Id).Name, Suppliers.GetListById(bio.Id).Ico, Suppliers.GetListById(bio.Id).Email));
+        Assert.Equal(("Bio CZ s.r.o.", "87654321", "info@example.com"), (Suppliers.GetById(bio.Id).Name, Suppliers.GetById(bio.Id).Ico, Suppliers.GetById(bio.Id).Email));
         Assert.Equal(new[] { "Bio CZ s.r.o.", "Herba a.s." }, Suppliers.GetSuppliers().Select(x => x.Name));
 
         Suppliers.Delete(bio.Id);
-        Assert.Null(Suppliers.GetListById(bio.Id));
+        Assert.Null(Suppliers.GetById(bio.Id));
         Assert.Single(Suppliers.GetList());
     }
 

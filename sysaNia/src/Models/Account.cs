@@ -255,7 +255,7 @@ namespace sysaNia.Models
             }
         }
 
-        public static void UpdateProductAndPrice(string idCode, string idNumber, decimal newBonus)
+        public static void AddBonusBalance(string idCode, string idNumber, decimal newBonus)
         {
             using (IDbConnection db = Db.Get())
             {

@@ -52,7 +52,7 @@ namespace sysaNia.Models
           }
         }
 
-        public static Suppliers GetListById(int? id )
+        public static Suppliers GetById(int? id )
         {
             using( IDbConnection con = Db.Get() )
             {
