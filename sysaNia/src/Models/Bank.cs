@@ -60,7 +60,7 @@ namespace sysaNia.Models
         {
             // Two id columns are read: id_dock is the statement id aliased in the query, and id is
             // the currency id that arrives through currency.*.
-            Bank baka = new()
+            return new Bank
             {
                 Id = dr.GetInt32(dr.GetOrdinal("id_dock")),
                 id_account = dr.GetInt32(dr.GetOrdinal("id")),
@@ -76,7 +76,6 @@ namespace sysaNia.Models
                 Name = dr.IsDBNull(dr.GetOrdinal("name")) ? null : dr.GetString(dr.GetOrdinal("name")),
                 Value = dr.IsDBNull(dr.GetOrdinal("value")) ? 0 : dr.GetDecimal(dr.GetOrdinal("value")),
             };
-            return baka;
         }
 
         /// <summary>
@@ -207,15 +206,15 @@ namespace sysaNia.Models
         /// Attaches or replaces the file of an existing statement row. It inserts nothing, and an
         /// id with no row leaves the table unchanged.
         /// </summary>
-        public static void InsertDock(int id_file, string money_name, byte[] money_data)
+        public static void InsertDock(int id_file, string document_name, byte[] document_data)
         {
             using (IDbConnection conn = Db.Get())
             {
                 IDbCommand cmd = conn.CreateCommand();
                 cmd.CommandText = Db.SQL("UPDATE [bank_docs] SET [document_name] = @document_name,[document] = @document_data WHERE id = @id;");
-                Db.SetParam(cmd, "@document_name", money_name);
+                Db.SetParam(cmd, "@document_name", document_name);
                 Db.SetParam(cmd, "@id", id_file);
-                Db.SetParam(cmd, "@document_data", money_data);
+                Db.SetParam(cmd, "@document_data", document_data);
                 cmd.ExecuteNonQuery();
             }
         }
@@ -235,16 +234,16 @@ namespace sysaNia.Models
         }
         /// <summary>
         /// Overwrites every column of the statement, including the file, so passing null
-        /// DocumentData removes an attached file. SupplerId is written to currency_id.
+        /// DocumentData removes an attached file. id_account is written to currency_id.
         /// </summary>
-        public static void UpdateBankItem(int id, int SupplerId, DateTime? Date, int month, string DocumentName, byte[] DocumentData)
+        public static void UpdateBankItem(int id, int id_account, DateTime? Date, int month, string DocumentName, byte[] DocumentData)
         {
             using (IDbConnection conn = Db.Get())
             {
                 IDbCommand cmd = conn.CreateCommand();
                 cmd.CommandText = "UPDATE [bank_docs] SET [currency_id] = @SupplerId,[month] = @month,[date] = @Date, [document_name] = @DocumentName, [document] = @DocumentData WHERE [id] = @Id";
                 Db.SetParam(cmd, "@Id", id);
-                Db.SetParam(cmd, "@SupplerId", SupplerId);
+                Db.SetParam(cmd, "@SupplerId", id_account);
                 Db.SetParam(cmd, "@month", month);
                 // Only the date part is stored here: 14:30 on a day is saved as midnight of that
                 // day, whereas AddBankItem stores the time as given.

@@ -58,9 +58,8 @@ public partial class Leader2024 : ObservableObject
     {
         var dateFrom = new DateTime(2024, 1, 1);
         var dateTo = new DateTime(2025, 1, 1);
-        var pl = true;
 
-        var orders = (from x in Order.GetList(loadProductList: pl)
+        var orders = (from x in Order.GetList(loadProductList: true)
                       where x.Paid >= dateFrom && x.Paid <= dateTo
                       select x).ToList();
 
@@ -87,52 +86,52 @@ public partial class Leader2024 : ObservableObject
             {
                 // считаем свои субскрибции
 
-                var tmp = Account.GetIdNumString(acc.IdLeaderCode, acc.IdLeaderNumber);
+                var leaderId = Account.GetIdNumString(acc.IdLeaderCode, acc.IdLeaderNumber);
 
-                if (subsCountList.ContainsKey(tmp))
+                if (subsCountList.ContainsKey(leaderId))
                 {
-                    subsCountList[tmp]++;
+                    subsCountList[leaderId]++;
                 }
 
                 // считаем в прямых субскрибциях
 
-                while (netSubsCountList.ContainsKey(tmp))
+                while (netSubsCountList.ContainsKey(leaderId))
                 {
-                    netSubsCountList[tmp]++;
+                    netSubsCountList[leaderId]++;
 
-                    if (!accList.ContainsKey(tmp))
+                    if (!accList.ContainsKey(leaderId))
                         break;
 
-                    var acc3 = accList[tmp];
-                    tmp = Account.GetIdNumString(acc3.IdLeaderCode, acc3.IdLeaderNumber);
+                    var leader = accList[leaderId];
+                    leaderId = Account.GetIdNumString(leader.IdLeaderCode, leader.IdLeaderNumber);
                 }
             }
         }
 
         foreach (var order in orders)
         {
-            var tmp = Account.GetIdNumString(order.ClientCode, order.ClientNumber);
+            var clientId = Account.GetIdNumString(order.ClientCode, order.ClientNumber);
 
-            if (accList.ContainsKey(tmp))
+            if (accList.ContainsKey(clientId))
             {
-                var acc1 = accList[tmp];
+                var client = accList[clientId];
 
-                if (acc1 is not null && subsTotalList.ContainsKey(tmp))
+                if (client is not null && subsTotalList.ContainsKey(clientId))
                 {
                     var ordSumm = Math.Round(order.ProductsSumm / currList[order.CurrencyId].Value, 2);
-                    subsTotalList[tmp] += ordSumm;
+                    subsTotalList[clientId] += ordSumm;
 
-                    var tmp2 = Account.GetIdNumString(acc1.IdLeaderCode, acc1.IdLeaderNumber);
+                    var leaderId = Account.GetIdNumString(client.IdLeaderCode, client.IdLeaderNumber);
 
-                    while (netSubsTotalList.ContainsKey(tmp2))
+                    while (netSubsTotalList.ContainsKey(leaderId))
                     {
-                        netSubsTotalList[tmp2] += ordSumm;
+                        netSubsTotalList[leaderId] += ordSumm;
 
-                        if (!accList.ContainsKey(tmp2))
+                        if (!accList.ContainsKey(leaderId))
                             break;
 
-                        var acc2 = accList[tmp2];
-                        tmp2 = Account.GetIdNumString(acc2.IdLeaderCode, acc2.IdLeaderNumber);
+                        var leader = accList[leaderId];
+                        leaderId = Account.GetIdNumString(leader.IdLeaderCode, leader.IdLeaderNumber);
                     }
                 }
             }

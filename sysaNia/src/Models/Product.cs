@@ -139,11 +139,11 @@ public partial class Product : CommunityToolkit.Mvvm.ComponentModel.ObservableOb
 
             // Обновление цены в таблице ProductPriceTable
             var currentPriceTable = ProductPriceTable.GetTable(productId, 1);
-            var cards = currentPriceTable == null || currentPriceTable.PriceCost < newPrice;
-            var currency = Currency.GetList();
-            foreach (var curr in currency)
+            var recalc = currentPriceTable == null || currentPriceTable.PriceCost < newPrice;
+            var currencies = Currency.GetList();
+            foreach (var curr in currencies)
             {
-                decimal newpricercost = newPrice * curr.Value;
+                decimal cost = newPrice * curr.Value;
                 var priceTable = ProductPriceTable.GetTable(productId, curr.Id);
                 if (priceTable == null || priceTable.CurrencyId != curr.Id)
                 {
@@ -153,17 +153,17 @@ public partial class Product : CommunityToolkit.Mvvm.ComponentModel.ObservableOb
                         CurrencyId = curr.Id
                     };
                 }
-                priceTable.PriceCost = newpricercost;
+                priceTable.PriceCost = cost;
 
-                if (cards)
+                if (recalc)
                 {
-                    var persent = 6m;
+                    var markup = 6m;
                     if (priceTable.PriceCost >= 4 && priceTable.PriceCost < 6)
-                        persent = 5.5m;
+                        markup = 5.5m;
                     if (priceTable.PriceCost >= 6)
-                        persent = 5;
+                        markup = 5;
 
-                    priceTable.PriceBase = persent * priceTable.PriceCost;
+                    priceTable.PriceBase = markup * priceTable.PriceCost;
                     priceTable.Recalc();
                 }
                 priceTable.Update();

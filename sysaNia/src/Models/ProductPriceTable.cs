@@ -123,9 +123,9 @@ public partial class ProductPriceTable : CommunityToolkit.Mvvm.ComponentModel.Ob
     {
         using (IDbConnection db = Db.Get())
         {
-            IDbCommand x = db.CreateCommand();
-            x.CommandText = Db.SQL("SELECT * FROM [product_price_table]");
-            using (IDataReader dr = x.ExecuteReader())
+            IDbCommand cmd = db.CreateCommand();
+            cmd.CommandText = Db.SQL("SELECT * FROM [product_price_table]");
+            using (IDataReader dr = cmd.ExecuteReader())
             while (dr.Read())
             {
                 yield return FromDataReader(dr);

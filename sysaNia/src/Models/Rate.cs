@@ -81,25 +81,23 @@ namespace sysaNia.Models {
         }
 
         static public bool IsCanComment(string idCode, string idNumber, int productId) {
-            string c = idCode, n = idNumber;
-
-            Order[] canCommentStatuses = Order.GetList(c, n, true).Where(x => x.Status != 0
+            Order[] orders = Order.GetList(idCode, idNumber, true).Where(x => x.Status != 0
                 && x.Products.Where(y => y.ProductId == productId).Any()
             ).OrderBy(x => x.Created).ToArray();
 
-            if (!canCommentStatuses.Any())
+            if (!orders.Any())
                 return false;
 
-            var lastRate = GetList(productId, idCode, idNumber);
-            if (!lastRate.Any())
+            var rates = GetList(productId, idCode, idNumber);
+            if (!rates.Any())
                 return true;
 
-            var lastOrder = canCommentStatuses.Last();
-            var lastRateDate = lastRate.OrderBy(x => x.Timestamp).Last();
+            var lastOrder = orders.Last();
+            var lastRate = rates.OrderBy(x => x.Timestamp).Last();
             if (!lastOrder.Created.HasValue)
                 return false;
 
-            return lastOrder.Created.Value > lastRateDate.Timestamp;
+            return lastOrder.Created.Value > lastRate.Timestamp;
         }
     }
 }

@@ -198,14 +198,14 @@ namespace sysaNia.Models {
                         };
                     tbl.PriceCost = cost;
                     if (recalc) {
-                        decimal k = 6;
+                        decimal markup = 6;
 
                         if (tbl.PriceCost >= 4 && tbl.PriceCost < 6)
-                            k = 5.5m;
+                            markup = 5.5m;
                         if (tbl.PriceCost >= 6)
-                            k = 5m;
+                            markup = 5m;
 
-                        tbl.PriceBase = k * tbl.PriceCost;
+                        tbl.PriceBase = markup * tbl.PriceCost;
 
                         tbl.Recalc();
                     }

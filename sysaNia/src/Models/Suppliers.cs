@@ -125,19 +125,19 @@ namespace sysaNia.Models
         }
              
         public static List<Suppliers> GetSuppliers() {            
-            List<Suppliers> m_Suppliers = new List<Suppliers>();            
+            List<Suppliers> suppliers = new List<Suppliers>();            
             using( IDbConnection con = Db.Get() )
                 {
                     IDbCommand cmd = con.CreateCommand();
                     cmd.CommandText = "Select Distinct Suppliers.name, Suppliers.id from Suppliers";  
                     using( IDataReader dr = cmd.ExecuteReader() ) {
                         while ( dr.Read() ) {
-                            m_Suppliers.Add( new Suppliers ( ) { Name = dr.GetString ( 0 ) , Id = dr.GetInt32 ( 1 ) } );
+                            suppliers.Add( new Suppliers ( ) { Name = dr.GetString ( 0 ) , Id = dr.GetInt32 ( 1 ) } );
                         }
                     }
                 }
             
-            return m_Suppliers;
+            return suppliers;
         }
 
     }

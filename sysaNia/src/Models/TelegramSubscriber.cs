@@ -39,14 +39,14 @@ public partial class TelegramSubscriber : ObservableObject
     /// </summary>
     private static TelegramSubscriber FromDataReader(IDataReader dr)
     {
-        var sys = new TelegramSubscriber();
-        sys.UserId = dr.GetInt64(0); //user_id
-        sys.UserName = dr.IsDBNull(1) ? string.Empty : dr.GetString(1);
-        sys.UserLang = dr.IsDBNull(2) ? string.Empty : dr.GetString(2);
-        sys.ChatId = dr.GetInt64(3); //chat_id
-        sys.ByUpdateId = dr.GetInt32(4); //by_upd_id
+        var subscriber = new TelegramSubscriber();
+        subscriber.UserId = dr.GetInt64(0); //user_id
+        subscriber.UserName = dr.IsDBNull(1) ? string.Empty : dr.GetString(1);
+        subscriber.UserLang = dr.IsDBNull(2) ? string.Empty : dr.GetString(2);
+        subscriber.ChatId = dr.GetInt64(3); //chat_id
+        subscriber.ByUpdateId = dr.GetInt32(4); //by_upd_id
 
-        return sys;
+        return subscriber;
     }
 
     /// <summary>

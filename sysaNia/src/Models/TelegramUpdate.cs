@@ -49,18 +49,18 @@ public partial class TelegramUpdate : ObservableObject
     /// </summary>
     private static TelegramUpdate FromDataReader(IDataReader dr)
     {
-        var sys = new TelegramUpdate();
-        sys.Id = dr.GetInt32(0); //id
-        sys.TelegramTimestamp = dr.GetDateTime(1); //t_ts
-        sys.OurTimestamp = dr.GetDateTime(2); //s_ts
-        sys.ChatId = dr.GetInt64(3); //chat_id
-        sys.FromId = dr.GetInt64(4); //from_id
-        sys.FromUsername = dr.IsDBNull(5) ? string.Empty : dr.GetString(5); //from_name
-        sys.FromLang = dr.IsDBNull(6) ? string.Empty : dr.GetString(6); //from_lang
-        sys.MessageId = dr.GetInt32(7); //msg_id
-        sys.MessageText = dr.IsDBNull(8) ? string.Empty : dr.GetString(8); //text
+        var update = new TelegramUpdate();
+        update.Id = dr.GetInt32(0); //id
+        update.TelegramTimestamp = dr.GetDateTime(1); //t_ts
+        update.OurTimestamp = dr.GetDateTime(2); //s_ts
+        update.ChatId = dr.GetInt64(3); //chat_id
+        update.FromId = dr.GetInt64(4); //from_id
+        update.FromUsername = dr.IsDBNull(5) ? string.Empty : dr.GetString(5); //from_name
+        update.FromLang = dr.IsDBNull(6) ? string.Empty : dr.GetString(6); //from_lang
+        update.MessageId = dr.GetInt32(7); //msg_id
+        update.MessageText = dr.IsDBNull(8) ? string.Empty : dr.GetString(8); //text
 
-        return sys;
+        return update;
     }
 
     public static TelegramUpdate GetLast()

@@ -8,13 +8,13 @@ namespace sysaNia.MVVM.ValueConverters
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            Country cntr = Country.Get((int)value);
-            return cntr != null ? cntr.Name : "NA";
+            Country country = Country.Get((int)value);
+            return country != null ? country.Name : "NA";
         }
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            IEnumerable<Country> counties = Country.GetList();
-            return !counties.Where(x => x.Name == (string)value).Any() ? 0 : counties.Where(x => x.Name == (string)value).First().Id;
+            IEnumerable<Country> countries = Country.GetList();
+            return !countries.Where(x => x.Name == (string)value).Any() ? 0 : countries.Where(x => x.Name == (string)value).First().Id;
         }
     }
 }

@@ -8,8 +8,8 @@ namespace sysaNia.MVVM.ValueConverters
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            Currency cntr = Currency.Get((int)value);
-            return cntr != null ? cntr.Symbol : "NA";
+            Currency currency = Currency.Get((int)value);
+            return currency != null ? currency.Symbol : "NA";
         }
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => throw new NotImplementedException();
     }

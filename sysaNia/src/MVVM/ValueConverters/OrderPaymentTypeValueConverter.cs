@@ -13,8 +13,8 @@ namespace sysaNia.MVVM.ValueConverters
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            int orderStatusEnum = (int)value;
-            return Values.ContainsKey(orderStatusEnum) ? Values[orderStatusEnum] : "NA";
+            int paymentType = (int)value;
+            return Values.ContainsKey(paymentType) ? Values[paymentType] : "NA";
         }
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {

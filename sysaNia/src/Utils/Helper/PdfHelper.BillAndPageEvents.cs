@@ -52,10 +52,10 @@ namespace sysaNia.Utils.Helper
                 document.SetFont(regular);
                 document.SetMargins(90f, 15f, 60f, 15f);
 
-                Header headerHtml = new Header(langId);
-                Footer footerHtml = new Footer(langId, order, order.StringOrderNumber);
-                pdfDocument.AddEventHandler(PdfDocumentEvent.START_PAGE, headerHtml);
-                pdfDocument.AddEventHandler(PdfDocumentEvent.END_PAGE, footerHtml);
+                Header header = new Header(langId);
+                Footer footer = new Footer(langId, order, order.StringOrderNumber);
+                pdfDocument.AddEventHandler(PdfDocumentEvent.START_PAGE, header);
+                pdfDocument.AddEventHandler(PdfDocumentEvent.END_PAGE, footer);
 
                 document.Add(new Paragraph($"{Translate.Get(langId, "PDF_Bill_Title")} {order.Id:D8}").SetFont(bold).SetFontSize(18f).SetTextAlignment(TextAlignment.CENTER));
 
@@ -164,7 +164,7 @@ namespace sysaNia.Utils.Helper
 
                 document.Add(table);
 
-                footerHtml.WriteTotal(pdfDocument);
+                footer.WriteTotal(pdfDocument);
 
                 document.Close();
                 return memoryStream.ToArray();

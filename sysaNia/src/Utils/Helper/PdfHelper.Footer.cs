@@ -19,11 +19,11 @@ namespace sysaNia.Utils.Helper
             {
                 string fontCalibriPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Fonts), "calibri.TTF");
                 string fontCalibriItalicPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Fonts), "calibrii.TTF");
-                string fontCalibriBoldValue = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Fonts), "calibrib.TTF");
+                string fontCalibriBoldPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Fonts), "calibrib.TTF");
                 string fontCalibriBoldItalicPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Fonts), "calibrib.TTF");
                 _ = PdfFontFactory.CreateFont(fontCalibriPath, PdfFontFactory.EmbeddingStrategy.FORCE_EMBEDDED);
                 _ = PdfFontFactory.CreateFont(fontCalibriItalicPath, PdfFontFactory.EmbeddingStrategy.FORCE_EMBEDDED);
-                PdfFont fontCalibriBold = PdfFontFactory.CreateFont(fontCalibriBoldValue, PdfFontFactory.EmbeddingStrategy.FORCE_EMBEDDED);
+                PdfFont fontCalibriBold = PdfFontFactory.CreateFont(fontCalibriBoldPath, PdfFontFactory.EmbeddingStrategy.FORCE_EMBEDDED);
                 _ = PdfFontFactory.CreateFont(fontCalibriBoldItalicPath, PdfFontFactory.EmbeddingStrategy.FORCE_EMBEDDED);
 
                 PdfDocumentEvent docEvent = (PdfDocumentEvent)@event;

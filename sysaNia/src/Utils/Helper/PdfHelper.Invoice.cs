@@ -17,12 +17,12 @@ namespace sysaNia.Utils.Helper
             string familyCallibri = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Fonts), "calibri.TTF");
             string familyCallibriItalic = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Fonts), "calibrii.TTF");
             string familyCallibriBold = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Fonts), "calibrib.TTF");
-            string familyCallibriBoldTest = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Fonts), "calibrib.TTF");
+            string familyCallibriBoldItalic = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Fonts), "calibrib.TTF");
 
             PdfFont defaultFont = PdfFontFactory.CreateFont(familyCallibri, PdfFontFactory.EmbeddingStrategy.FORCE_EMBEDDED);
             PdfFont italicFont = PdfFontFactory.CreateFont(familyCallibriItalic, PdfFontFactory.EmbeddingStrategy.FORCE_EMBEDDED);
             PdfFont boldFont = PdfFontFactory.CreateFont(familyCallibriBold, PdfFontFactory.EmbeddingStrategy.FORCE_EMBEDDED);
-            PdfFontFactory.CreateFont(familyCallibriBoldTest, PdfFontFactory.EmbeddingStrategy.FORCE_EMBEDDED);
+            PdfFontFactory.CreateFont(familyCallibriBoldItalic, PdfFontFactory.EmbeddingStrategy.FORCE_EMBEDDED);
             #endregion
 
             order.RegisterInvoiceNumber();

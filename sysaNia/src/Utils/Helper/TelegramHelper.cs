@@ -6,11 +6,11 @@ namespace sysaNia.Utils.Helper
 {
     public static class TelegramHelper
     {
-        private static string BotId
+        private static string BotToken
             => Environment.GetEnvironmentVariable("SYSANIA_TELEGRAM_TOKEN") ?? "<telegram-bot-token>";
 
         private static TelegramBotClientOptions BotOptions
-            => new(BotId, Environment.GetEnvironmentVariable("SYSANIA_TELEGRAM_API"));
+            => new(BotToken, Environment.GetEnvironmentVariable("SYSANIA_TELEGRAM_API"));
 
         // Only the Telegram users named in SYSANIA_TELEGRAM_USERS (their ids, comma-separated) may subscribe.
         private static bool IsAllowedUser(long userId)

@@ -8,7 +8,7 @@ namespace sysaNia.Utils.Helper
     {
         public static VatInfo WebCheckClient(Account acc)
         {
-            checkVatPortTypeClient hMoneyClient = new();
+            checkVatPortTypeClient vatClient = new();
 
             Country countryModel = Country.Get(acc.BillCountry);
             string countryCode = countryModel.Code;
@@ -16,12 +16,12 @@ namespace sysaNia.Utils.Helper
             bool isServiceAvailable = true;
             bool isEuCountry = countryModel.IsEU;
             bool isVatValid = false;
-            string vatVatRegisteredName = string.Empty;
-            string vatVatRegisteredAddress = string.Empty;
+            string vatRegisteredName = string.Empty;
+            string vatRegisteredAddress = string.Empty;
 
             try
             {
-                hMoneyClient.checkVat(ref countryCode, ref vatNumber, out isVatValid, out vatVatRegisteredName, out vatVatRegisteredAddress);
+                vatClient.checkVat(ref countryCode, ref vatNumber, out isVatValid, out vatRegisteredName, out vatRegisteredAddress);
             }
             catch (FaultException)
             {
@@ -43,8 +43,8 @@ namespace sysaNia.Utils.Helper
                 IsEuroCountry = isEuCountry,
                 IsVatValid = isVatValid,
                 VatNumber = vatNumber,
-                VatRegisteredName = vatVatRegisteredName,
-                VatRegisteredAddress = vatVatRegisteredAddress
+                VatRegisteredName = vatRegisteredName,
+                VatRegisteredAddress = vatRegisteredAddress
             };
         }
 
