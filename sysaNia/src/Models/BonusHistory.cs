@@ -80,7 +80,7 @@ namespace sysaNia.Models {
 			for (Account acc = Account.GetById(account.IdLeaderCode, account.IdLeaderNumber); acc is not null; acc = Account.GetById(acc.IdLeaderCode, acc.IdLeaderNumber)) {
 				BonusTable table = BonusTable.Get(acc.Level);
 				if (table is not null) {
-					decimal percent = (decimal)(table.BonusPercent / 100);
+					decimal percent = table.BonusPercent / 100;
 					decimal bonus = Math.Round(summ * percent, 2);
 					if (bonus > 0) {
 						Create(acc.IdCode, acc.IdNumber, order.Id, bonus, BonusHistoryReasonEnum.Add);

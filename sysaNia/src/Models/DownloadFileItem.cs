@@ -43,14 +43,13 @@ namespace sysaNia.Models
         /// <returns></returns>
         public static DownloadFileItem FromDataReader(IDataReader dr)
         {
-            var item = new DownloadFileItem()
+            return new DownloadFileItem()
             {
                 Id = dr.GetInt32(0),
                 Group = dr.GetString(1),
                 FileName = dr.GetString(2),
                 ContentType = dr.GetString(3)
             };
-            return item;
         }
 
         /// <summary>
@@ -187,8 +186,6 @@ namespace sysaNia.Models
         {
             using var db = Db.Get();
             var com = db.CreateCommand();
-            com.CommandText = "SELECT * FROM downloads WHERE [group] = @group";
-            Db.SetParam(com, "@group", group);
             com.CommandText = "SELECT * FROM downloads WHERE LOWER([group]) = @group";
             Db.SetParam(com, "@group", group.Trim().ToLower());
             using var dr = com.ExecuteReader();

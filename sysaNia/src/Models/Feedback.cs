@@ -83,14 +83,13 @@ namespace sysaNia.Models
             if (res == null)
                 return null;
 
-            var item = new Feedback()
+            return new Feedback()
             {
                 Id = (int)res,
                 Email = email,
                 Message = message,
                 Created = now,
             };
-            return item;
         }
 
         public void Update()

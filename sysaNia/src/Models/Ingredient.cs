@@ -64,7 +64,7 @@ namespace sysaNia.Models
                 {
                     var metric = metricDict[dr.GetInt32(3)];
                     var ing = ingredDict[dr.GetInt32(1)];
-                    var item = new Ingredient()
+                    yield return new Ingredient()
                     {
                         Id = ing.Id,
                         NameInternal = ing.NameInternal,
@@ -74,7 +74,6 @@ namespace sysaNia.Models
                         WeightUnit = metric,
                         RHP = dr.GetDouble(4),
                     };
-                    yield return item;
                 }
             }
         }

@@ -147,19 +147,19 @@ namespace sysaNia.Models
                 TaxPercent = dr.IsDBNull(17) ? decimal.Zero : dr.GetDecimal(17),
                 SalePercent = dr.IsDBNull(18) ? decimal.Zero : dr.GetDecimal(18),
                 BonusPercent = dr.IsDBNull(19) ? decimal.Zero : dr.GetDecimal(19),
-                Created = (DateTime?)(dr.IsDBNull(20) ? null : dr.GetDateTime(20)),
-                Modified = (DateTime?)(dr.IsDBNull(21) ? null : dr.GetDateTime(21)),
-                Paid = (DateTime?)(dr.IsDBNull(22) ? null : dr.GetDateTime(22)),
-                Processed = (DateTime?)(dr.IsDBNull(23) ? null : dr.GetDateTime(23)),
-                Sended = (DateTime?)(dr.IsDBNull(24) ? null : dr.GetDateTime(24)),
-                Deliveried = (DateTime?)(dr.IsDBNull(25) ? null : dr.GetDateTime(25)),
+                Created = dr.IsDBNull(20) ? null : dr.GetDateTime(20),
+                Modified = dr.IsDBNull(21) ? null : dr.GetDateTime(21),
+                Paid = dr.IsDBNull(22) ? null : dr.GetDateTime(22),
+                Processed = dr.IsDBNull(23) ? null : dr.GetDateTime(23),
+                Sended = dr.IsDBNull(24) ? null : dr.GetDateTime(24),
+                Deliveried = dr.IsDBNull(25) ? null : dr.GetDateTime(25),
                 PaymentType = dr.GetInt32(26),
-                ProformNumber = (long?)(dr.IsDBNull(27) ? null : dr.GetInt64(27)),
-                InvoiceNumber = (long?)(dr.IsDBNull(28) ? null : dr.GetInt64(28)),
+                ProformNumber = dr.IsDBNull(27) ? null : dr.GetInt64(27),
+                InvoiceNumber = dr.IsDBNull(28) ? null : dr.GetInt64(28),
                 BonusDone = !dr.IsDBNull(29) && dr.GetByte(29) > 0,
                 IsStorageOrder = dr.GetByte(30) > 0,
-                ProductionStarted = (DateTime?)(dr.IsDBNull(31) ? null : dr.GetDateTime(31)),
-                ProductionFinished = (DateTime?)(dr.IsDBNull(32) ? null : dr.GetDateTime(32))
+                ProductionStarted = dr.IsDBNull(31) ? null : dr.GetDateTime(31),
+                ProductionFinished = dr.IsDBNull(32) ? null : dr.GetDateTime(32)
             };
         }
 

@@ -65,7 +65,7 @@ public partial class ProductFile: ObservableObject
         using var dr = cmd.ExecuteReader();
         while (dr.Read())
         {
-            yield return FromDataReader((dr));
+            yield return FromDataReader(dr);
         }
     }
 

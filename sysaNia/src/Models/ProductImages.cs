@@ -63,7 +63,7 @@ public partial class ProductImages: ObservableObject
         using var dr = cmd.ExecuteReader();
         while (dr.Read())
         {
-            yield return FromDataReader((dr));
+            yield return FromDataReader(dr);
         }
     }
 

@@ -313,11 +313,7 @@ public static class Translate
     {
         // ID pro ceske projekty
         Guid recordId = Guid.NewGuid();
-        // csProj holds the same value as ProjectId, and ruLang the same as RuLangId. All three
-        // feed the parameters of the inserts below.
-        Guid csProj = new Guid("aab3d5be-56b8-41bd-96eb-cc32e9640135");
         Guid csLang = new Guid("095D0793-B4AC-4BB0-A31C-8C01C2ED5418");
-        Guid ruLang = new Guid("A4FC4B91-8AAE-43FF-8152-19FDAEAF192D");
 
         // Pozadovana data
         SqlConnectionStringBuilder conSettings;
@@ -341,12 +337,12 @@ public static class Translate
             var scom = conn.CreateCommand();
 
             // Parametry
-            Db.SetParam(scom, "@pId", csProj);
+            Db.SetParam(scom, "@pId", ProjectId);
             // A single record id is bound here, so both rows inserted below carry the same
             // record_id.
             Db.SetParam(scom, "@rId", recordId);
             Db.SetParam(scom, "@lUn", csLang);           
-            Db.SetParam(scom, "@lRu", ruLang);
+            Db.SetParam(scom, "@lRu", RuLangId);
             // dir goes into record_directory of both rows.
             Db.SetParam(scom, "@dir", dir); 
             Db.SetParam(scom, "@key", key);
@@ -364,7 +360,7 @@ public static class Translate
             // Zapis
             scom.CommandText = "INSERT INTO [language_data] ([project_id], [lang_id], [record_id], [record_directory], [string_key], [value], [extended]) VALUES (@pId, @lUn, @rId, @dir, @key, @key, '')";
             // The row under csLang stores the key itself as its value, with an empty extended
-            // text. val and ext go only into the ruLang row.
+            // text. val and ext go only into the RuLangId row.
             scom.ExecuteNonQuery();
 
             scom.CommandText = "INSERT INTO [language_data] ([project_id], [lang_id], [record_id], [record_directory], [string_key], [value], [extended]) VALUES (@pId, @lRu, @rId, @dir, @key, @val, @ext)";
